@@ -12,7 +12,7 @@ namespace Obvifen.PRIVAVEX.DataAccess
     {
         #region Public Methods.
         /// <summary>
-        /// Runs a stored procedure with the given SqlParameters; closing the reader closes its connection.
+        /// Runs a stored procedure; closing the reader closes its connection.
         /// </summary>
         public SqlDataReader RunSPReturnDataReader(string spName, ref ArrayList spVariables)
         {
@@ -21,17 +21,8 @@ namespace Obvifen.PRIVAVEX.DataAccess
             command.CommandType = CommandType.StoredProcedure;
             foreach (SqlParameter parameter in spVariables)
                 command.Parameters.Add(parameter);
-
-            try
-            {
-                connection.Open();
-                return command.ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                connection.Close();
-                throw;
-            }
+            connection.Open();
+            return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
         #endregion
 
