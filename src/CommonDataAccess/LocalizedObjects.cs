@@ -129,7 +129,7 @@ namespace Obvifen.PRIVAVEX.DataAccess
         /// </summary>
         public bool IsObjectLocalizable(string objectName)
         {
-            return this.ContainsKey(objectName);
+            return this.ContainsKey(objectName) && (bool)this[objectName];
 
         }
         #endregion

@@ -22,8 +22,9 @@ public class LocalizedObjectsTests
         Environment.SetEnvironmentVariable("PRIVAVEX_CONNECTION", "Data Source=127.0.0.1,14331");
         Assert.Throws<SqlException>(() => LocalizedObjects.Instance);
 
-        File.WriteAllText(Path.Combine(folder, "LoyaltyHQ.GetLocalizedObjectListAll.txt"), "Name:nvarchar\tLocalizableFl:bit\nStore\t1\n");
+        File.WriteAllText(Path.Combine(folder, "LoyaltyHQ.GetLocalizedObjectListAll.txt"), "Name:nvarchar\tLocalizableFl:bit\nStore\t1\nMember\t0\n");
         Assert.True(LocalizedObjects.Instance.IsObjectLocalizable("Store"));
+        Assert.False(LocalizedObjects.Instance.IsObjectLocalizable("Member"));
         Assert.False(LocalizedObjects.Instance.IsObjectLocalizable("Unknown"));
     }
 }
